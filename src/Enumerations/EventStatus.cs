@@ -1,0 +1,14 @@
+namespace HealthMonitor.Enumerations
+{
+    /// <summary>
+    /// Declared from most to least severe.
+    /// </summary>
+    public enum EventStatus
+    {
+        Critical,
+        Error,
+        Warning,
+        Information,
+        Success
+    }
+}

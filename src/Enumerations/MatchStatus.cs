@@ -1,0 +1,12 @@
+namespace HealthMonitor.Enumerations
+{
+    /// <summary>
+    /// Matched extends Present: found and its value matched.
+    /// </summary>
+    public enum MatchStatus
+    {
+        Absent,
+        Present,
+        Matched
+    }
+}

@@ -1,0 +1,10 @@
+namespace HealthMonitor.Interfaces
+{
+    /// <summary>
+    /// Common name used to key models.
+    /// </summary>
+    public interface INamedModel
+    {
+        string Name { get;  }
+    }
+}
