@@ -98,6 +98,14 @@ namespace HealthMonitor.EventLogs
             return eventItem;
         }
 
+        /// <summary>
+        /// The entry on one line: time, type, source, id and message.
+        /// </summary>
+        public override string ToString()
+        {
+            return $"{this.Time:u} {this.EventType} {this.Source} {this.EventID}: {this.Message}";
+        }
+
         #endregion
 
         #region operator

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using HealthMonitor.Interfaces;
 using HealthMonitor.TestInputModel;
 using HealthMonitor.Exceptions;
@@ -620,6 +621,10 @@ namespace HealthMonitor.TestCaseModel
     [Type("Events")]
     public class EventViewerTestCase : BaseTestCase<EventViewerTestInput, EventViewerTestOutput>
     {
+        public EventViewerTestCase(string name = null) : base(name)
+        {
+        }
+
         public override EventViewerTestOutput Run(EventViewerTestInput input)
         {
             IList<IEventLogEntry> logValue = null;
@@ -653,9 +658,15 @@ namespace HealthMonitor.TestCaseModel
 
                 int count = 0;
 
-                foreach (EventLogEntry entry in eventLog.Entries)
+                // Entries come oldest first; the Count and Time filters stand for the latest ones.
+                foreach (EventLogEntry entry in eventLog.Entries.Cast<EventLogEntry>().Reverse())
                 {
                     if (isValidSource && entry.Source != source)
+                    {
+                        continue;
+                    }
+
+                    if (id != null && entry.InstanceId != id)
                     {
                         continue;
                     }

@@ -7,18 +7,23 @@ namespace HealthMonitor.TestOutputModel
     using System.Text;
 
     /// <summary>
-    /// Outputs holding a list of event log entries.
+    /// Outputs holding a list of event log entries. Status is true when the log was read, and null
+    /// when there is an error.
     /// </summary>
     [HealthMonitor.TestAttributes.Type("EventViewer")]
     public class EventViewerTestOutput : BaseTestCaseOutput<IList<IEventLogEntry>>
     {
         public EventViewerTestOutput(string name, IList<IEventLogEntry> result, IException exception = null, object data = null) : base(name, result, exception, data)
         {
+            if (exception == null)
+            {
+                this.Status = true;
+            }
         }
 
         /// <summary>
         /// Each entry starts on a new line, and the text begins with a newline. An empty or null
-        /// list gives "", which leaves Status null.
+        /// list gives "".
         /// </summary>
         public override string GetResult()
         {
