@@ -738,7 +738,18 @@ namespace HealthMonitor.TestCaseModel
 
                 checkExistence = ptb != null? ptb.CheckExistence: true;
 
-                if (File.Exists(fileName))
+                // The key is a full assembly name, looked up in the global assembly cache.
+                bool inCache;
+                try
+                {
+                    inCache = Assembly.ReflectionOnlyLoad(fileName).GlobalAssemblyCache;
+                }
+                catch (FileNotFoundException)
+                {
+                    inCache = false;
+                }
+
+                if (inCache)
                 {
                     testStatus = checkExistence;
                 }
