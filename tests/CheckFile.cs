@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using System.Xml;
 using Xunit;
 
@@ -60,6 +63,49 @@ namespace HealthMonitor.Tests
             var path = Path.Combine(NewFolder(), name);
             File.Copy("/bin/sleep", path);
             return Process.Start(path, "60");
+        }
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>
+        /// Starts a server in a folder of its own and waits until it takes connections on port.
+        /// </summary>
+        public static Process StartServer(string fileName, string arguments, int port)
+        {
+            var server = Process.Start(new ProcessStartInfo(fileName, arguments) { UseShellExecute = false, WorkingDirectory = NewFolder() });
+            for (int attempt = 0; attempt < 100; attempt++)
+            {
+                try
+                {
+                    using (new TcpClient("127.0.0.1", port))
+                    {
+                        return server;
+                    }
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(50);
+                }
+            }
+            server.Kill();
+            throw new InvalidOperationException(fileName + " did not start");
+        }
+
+        /// <summary>
+        /// Starts tinyproxy in the foreground with the given settings.
+        /// </summary>
+        public static Process StartTinyproxy(int port, string settings)
+        {
+            var config = Path.Combine(NewFolder(), "tinyproxy.conf");
+            File.WriteAllText(config, $"Port {port}\nListen 127.0.0.1\nTimeout 30\nLogLevel Critical\n{settings}\n");
+            return StartServer("tinyproxy", "-d -c " + config, port);
         }
 
         public static XmlDocument Report(string xml)

@@ -89,6 +89,7 @@ namespace HealthMonitor.TestInputModel
         }
     }
 
+    [Type("Proxy")]
     public class ProxyTestInput : IProxyInput
     {
         public ProxyTestInput(string name, string testHost, string proxy = null, int port = 80, string userName = null, string password = null, bool isHttps = false, bool isValidateCertificate = false)
@@ -835,9 +836,10 @@ namespace HealthMonitor.TestCaseModel
         }
     }
 
+    [Type("Proxy")]
     public class ProxyTestCase : BaseTestCase<ProxyTestInput, ProxyTestOutput>
     {
-        public ProxyTestCase() : base()
+        public ProxyTestCase(string name = null) : base(name)
         {
 
         }

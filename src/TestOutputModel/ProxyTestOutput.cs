@@ -1,10 +1,12 @@
 namespace HealthMonitor.TestOutputModel
 {
     using HealthMonitor.Interfaces;
+    using HealthMonitor.TestAttributes;
 
     /// <summary>
-    /// Has no TypeAttribute, so its output element gets no Type attribute.
+    /// Its Type attribute is "Proxy", which matches ProxyTestInput.
     /// </summary>
+    [HealthMonitor.TestAttributes.Type("Proxy")]
     public class ProxyTestOutput : BaseTestCaseOutput<bool>
     {
         
