@@ -21,6 +21,41 @@ namespace HealthMonitor.Tests
             "<parameter value='HM_ABSENT_SETTING' /><parameter value='x' /></TestCaseInput>";
 
         [Fact]
+        public void AbsentSetting_PassesWhenItMustNotExist_FailsUnderStringMatch()
+        {
+            var mustNotExist = new EnvironmentSettingsTestCase("mustNotExist");
+            mustNotExist.SetTestBehaviour(new BaseMatchBehaviour("absence") { CheckExistence = false });
+            var mustMatch = new EnvironmentSettingsTestCase("mustMatch");
+            mustMatch.SetTestBehaviour(new StringMatchBehaviour("match"));
+            var testCases = new List<ITestCase> { mustNotExist, mustMatch };
+            testCases.ForEach(p =>
+            {
+                p.SetTestInputs(new EnvironmentSettingsTestInput("absent", "HM_ABSENT_SETTING", "x"));
+                p.Execute();
+            });
+
+            var report = CheckFile.Report(new XmlParser().Write(testCases));
+
+            Assert.Equal("1", ((XmlElement)report.SelectSingleNode("//TestCase[@Name='mustNotExist']")).GetAttribute("Pass"));
+            Assert.Equal("1", ((XmlElement)report.SelectSingleNode("//TestCase[@Name='mustMatch']")).GetAttribute("Fail"));
+            foreach (XmlNode data in report.SelectNodes("//TestCaseOutput/Data"))
+            {
+                Assert.Contains("HM_ABSENT_SETTING=", data.InnerText);
+                Assert.Contains("(not found)", data.InnerText);
+            }
+        }
+
+        [Fact]
+        public void ProcessEnvironmentTestCase_NamesItsOutputAfterItselfAndItsId()
+        {
+            var report = CheckFile.Run("<Behaviour Type='StringMatch' Name='match' />",
+                "<TestCase Type='Process' Name='proc'><parameter value='web01' /><Behaviours><BehaviourRef Name='match' /></Behaviours>" +
+                AbsentInput + "</TestCase>");
+
+            Assert.NotNull(report.SelectSingleNode("/TestCases/TestCase[@Name='proc']/TestCaseOutput[@Name='proc (web01)']"));
+        }
+
+        [Fact]
         public void Targets_OneChildTestCasePerProcessName_SummedIntoParent()
         {
             var suffix = Guid.NewGuid().ToString("N").Substring(0, 8);
