@@ -32,14 +32,14 @@ namespace HealthMonitor.Tests
                 var tests = CheckFile.Read("<Behaviour Type='StringMatch' Name='match' />",
                     "<TestCase Type='Service' Name='services'><Behaviours><BehaviourRef Name='match' /></Behaviours>" +
                     "<TestCaseInput Type='Service' Name='running'><parameter value='tinyproxy' /><parameter value='Running' /></TestCaseInput>" +
-                    "<TestCaseInput Type='Service' Name='stopped'><parameter value='procps' /><parameter value='Stopped' /></TestCaseInput>" +
+                    "<TestCaseInput Type='Service' Name='stopped'><parameter value='procps' /><parameter value='Running' /></TestCaseInput>" +
                     "<TestCaseInput Type='Service' Name='absent'><parameter value='hm-no-such-service' /><parameter value='Running' /></TestCaseInput></TestCase>");
                 tests[0].Execute();
 
                 var outputs = CheckFile.Report(new HealthMonitor.Util.XmlParser().Write(tests)).SelectNodes("/TestCases/TestCase/TestCaseOutput");
-                Assert.Equal(new[] { "True", "True", "NA" }, new[] { outputs[0], outputs[1], outputs[2] }.Select(p => p.Attributes["Status"].Value));
+                Assert.Equal(new[] { "True", "False", "NA" }, new[] { outputs[0], outputs[1], outputs[2] }.Select(p => p.Attributes["Status"].Value));
                 Assert.Equal("tinyproxy is Running", outputs[0].SelectSingleNode("Data").InnerText);
-                Assert.Equal("procps is Stopped", outputs[1].SelectSingleNode("Data").InnerText);
+                Assert.Equal("procps=Running; Current status Stopped", outputs[1].SelectSingleNode("Data").InnerText);
                 Assert.Contains("not found", outputs[2].SelectSingleNode("Error").InnerText);
                 Assert.False(((ServiceStatusTestOutput)tests[0].Outputs[2]).Result);
             }

@@ -970,7 +970,7 @@ namespace HealthMonitor.TestCaseModel
             {
                 testInput = $"{input.Key}";
 
-                if (checkExistence)
+                if (!checkExistence)
                 {
                     testInput = $"{ testInput } ({ "not found" })";
                 }
