@@ -51,6 +51,31 @@ namespace HealthMonitor.Tests
         }
 
         [Fact]
+        public void Folder_AddedByRelativePath_KeepsPathsRelativeToIt()
+        {
+            var workingFolder = Environment.CurrentDirectory;
+            var parent = Path.Combine(CheckFile.NewFolder(), "logs");
+            WriteFile(parent, "logs/today.log", 100);
+            WriteFile(parent, "logs/old/logs.log", 200);
+            var zipper = new Zipper();
+            zipper.ZipData.AddFolders("logs");
+            var archive = Path.Combine(CheckFile.NewFolder(), "relative.zip");
+            var target = CheckFile.NewFolder();
+            try
+            {
+                Environment.CurrentDirectory = parent;
+                Assert.True(zipper.ZipFiles(archive));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = workingFolder;
+            }
+            zipper.UnZipFile(archive, target);
+
+            Assert.Equal(new[] { Path.Combine("old", "logs.log"), "today.log" }, RelativeFiles(target));
+        }
+
+        [Fact]
         public void MaxArchiveSize_StopsAfterTheFileThatPassesIt()
         {
             var folder = CheckFile.NewFolder();

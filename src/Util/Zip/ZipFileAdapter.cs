@@ -76,9 +76,9 @@ namespace HealthMonitor.Util.Zip
                 foreach (FileInfo info in GetSortedFiles(Directory.GetFiles(path)))
                 {
                     string filePath = info.FullName;
-                    // The entry name is the path with the root folder text removed, so the archive
+                    // The entry name is the path past the root folder's full path, so the archive
                     // keeps only the paths relative to the folder that was added.
-                    string entryName = filePath.Replace(rootDir ?? "", "");
+                    string entryName = filePath.Substring(Path.GetFullPath(rootDir).Length);
                     this.CompressFile(filePath, zipStream, entryName);
                     zipStream.CloseEntry();
                     if (zipStream.Length >= this.maxFileSize)
