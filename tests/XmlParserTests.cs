@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Threading;
 using System.Xml;
 using Xunit;
 
@@ -73,6 +75,25 @@ namespace HealthMonitor.Tests
             });
 
             Assert.Equal(new object[] { "n", true, 5, 5.5, "text" }, given);
+        }
+
+        [Fact]
+        public void Read_DecimalParameterUnderCommaCulture_KeepsItsValue()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var report = CheckFile.Run("",
+                    "<TestCase Type='Environment' Name='decimal'><Behaviours />" +
+                    "<TestCaseInput Type='Environment' Name='ratio'><parameter value='HM_RATIO' /><parameter value='5.5' /></TestCaseInput></TestCase>");
+
+                Assert.StartsWith("HM_RATIO=5.5;", report.SelectSingleNode("//TestCaseOutput/Data").InnerText);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

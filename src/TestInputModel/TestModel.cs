@@ -499,7 +499,7 @@ namespace HealthMonitor.TestCaseModel
                 var checkExistence = true;
 
                 string environmentRegKey = input.Key;
-                string settingValue = Convert.ToString(input.Value);
+                string settingValue = Convert.ToString(input.Value, System.Globalization.CultureInfo.InvariantCulture);
                                                 
                 var mb = GetTestBehaviour<IMatchBehaviour>();
                 var tb = GetTestBehaviour<ITargetsBehaviour>();

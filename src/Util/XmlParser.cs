@@ -4,6 +4,7 @@ namespace HealthMonitor.Util
     using HealthMonitor.Interfaces;
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.IO;
     using System.Xml;
 
@@ -348,7 +349,7 @@ namespace HealthMonitor.Util
                         else
                         {
                             double num3 = 0.0;
-                            if (double.TryParse(s, out num3))
+                            if (double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out num3))
                             {
                                 parameters[k] = num3;
                             }
