@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
@@ -36,6 +37,33 @@ namespace HealthMonitor.Tests
                 Assert.Equal("True", outputs[0].Attributes["Status"].Value);
                 Assert.Equal("NA", outputs[1].Attributes["Status"].Value);
                 Assert.NotEmpty(outputs[1].SelectSingleNode("Error").InnerText);
+            }
+            finally
+            {
+                server.Kill();
+            }
+        }
+
+        [Fact]
+        public void Https_SelfSignedCertificate_PassesOnlyWhenValidationIsOff()
+        {
+            var folder = CheckFile.NewFolder();
+            Process.Start(new ProcessStartInfo("openssl", "req -x509 -newkey rsa:2048 -nodes -subj /CN=127.0.0.1 -days 1 -keyout key.pem -out cert.pem")
+                { UseShellExecute = false, RedirectStandardError = true, WorkingDirectory = folder }).WaitForExit();
+            int port = CheckFile.FreePort();
+            var server = CheckFile.StartServer("python3", "-c \"import http.server, ssl; s = http.server.HTTPServer(('127.0.0.1', " + port +
+                "), http.server.SimpleHTTPRequestHandler); c = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER); c.load_cert_chain('" + folder +
+                "/cert.pem', '" + folder + "/key.pem'); s.socket = c.wrap_socket(s.socket, server_side=True); s.serve_forever()\"", port);
+            try
+            {
+                var testCase = new ProxyTestCase("https");
+                testCase.SetTestInputs(
+                    new ProxyTestInput("unchecked", $"https://127.0.0.1:{port}/", isHttps: true, isValidateCertificate: false),
+                    new ProxyTestInput("checked", $"https://127.0.0.1:{port}/", isHttps: true, isValidateCertificate: true));
+                testCase.Execute();
+
+                Assert.True(testCase.Outputs[0].Status);
+                Assert.Null(testCase.Outputs[1].Status);
             }
             finally
             {

@@ -935,7 +935,7 @@ namespace HealthMonitor.TestCaseModel
         static bool isValidateCertificate;
         private static bool ValidateCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
         {
-            return (sslPolicyErrors == SslPolicyErrors.None);
+            return !isValidateCertificate || (sslPolicyErrors == SslPolicyErrors.None);
         }
     }
 
