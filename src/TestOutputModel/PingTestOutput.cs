@@ -22,7 +22,8 @@ namespace HealthMonitor.TestOutputModel
 
         /// <summary>
         /// A reply that is not a PingReply makes Status unknown. A failed reply keeps the status
-        /// from the result and leaves Address, TTL and RoundTripTime at their defaults.
+        /// from the result and leaves Address, TTL and RoundTripTime at their defaults. A reply without
+        /// IP options, such as one from an IPv6 address, leaves TTL at 0.
         /// </summary>
         private void Initialize(PingReply data)
         {
@@ -31,7 +32,7 @@ namespace HealthMonitor.TestOutputModel
                 if (data.Status == IPStatus.Success)
                 {
                     this.Address = data.Address.ToString();
-                    this.TTL = data.Options.Ttl;
+                    this.TTL = data.Options != null ? data.Options.Ttl : 0;
                     this.RoundTripTime = data.RoundtripTime;
                 }
             }else
