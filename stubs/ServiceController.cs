@@ -18,7 +18,7 @@ namespace System.ServiceProcess
     /// A service is installed when /etc/init.d/NAME exists, and running while a process named NAME
     /// runs.
     /// </summary>
-    public class ServiceController
+    public class ServiceController : ComponentModel.Component
     {
         private readonly string serviceName;
 

@@ -67,6 +67,7 @@ namespace HealthMonitor.TestInputModel
         {
             this.Name = name;
             this.keyProperty = key;
+            testPresenceInputCount++;
         }
 
         public T Key
@@ -183,17 +184,19 @@ namespace HealthMonitor.TestCaseModel
                     ptb = new PingTestBehaviour("defaultPing", 120, 128);
                 }
 
-                Ping pingSender = new Ping();
-                PingOptions options = new PingOptions();
+                using (Ping pingSender = new Ping())
+                {
+                    PingOptions options = new PingOptions();
 
-                options.DontFragment = !ptb.Fragment;
-                options.Ttl = ptb.TTL;
+                    options.DontFragment = !ptb.Fragment;
+                    options.Ttl = ptb.TTL;
 
-                PingReply reply = pingSender.Send(input.Host , ptb.TimeOut, input.Data, options);
+                    PingReply reply = pingSender.Send(input.Host , ptb.TimeOut, input.Data, options);
 
-                status = reply.Status == IPStatus.Success;
+                    status = reply.Status == IPStatus.Success;
 
-                value = reply;
+                    value = reply;
+                }
             }
             catch (Exception ex)
             {
@@ -703,6 +706,8 @@ namespace HealthMonitor.TestCaseModel
                         }
                     }
                 }
+
+                eventLog.Dispose();
             }
             catch (Exception ex)
             {
@@ -980,9 +985,10 @@ namespace HealthMonitor.TestCaseModel
                 }
 
 
-                ServiceController sc = new ServiceController(input.Key);
-                
-                dataValue = sc.Status;
+                using (ServiceController sc = new ServiceController(input.Key))
+                {
+                    dataValue = sc.Status;
+                }
                 
                 status = string.Equals(dataValue.ToString(), input.Value, StringComparison.OrdinalIgnoreCase);
 

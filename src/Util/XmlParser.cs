@@ -434,7 +434,7 @@ namespace HealthMonitor.Util
             {
                 return null;
             }
-            XmlAttribute attribute2 = node.Attributes[attribute];
+            XmlAttribute attribute2 = node.Attributes?[attribute];
             if ((attribute2 == null) || string.IsNullOrEmpty(attribute2.Value))
             {
                 return string.Empty;
