@@ -14,7 +14,7 @@ namespace HealthMonitor.Util
     /// </summary>
     public class XmlParser
     {
-        private static XmlDocument inputXmlDoc;
+        private static XmlDocument outputXmlDoc;
         private List<ITestCase> testCases;
 
         public XmlParser()
@@ -22,7 +22,7 @@ namespace HealthMonitor.Util
             this.testCases = new List<ITestCase>();
             // Each new parser replaces the shared static document used by CreateAttribute and
             // CreateTestOutput.
-            inputXmlDoc = new XmlDocument();
+            outputXmlDoc = new XmlDocument();
         }
 
         public string Write(List<ITestCase> testCases)
@@ -41,7 +41,7 @@ namespace HealthMonitor.Util
         /// </summary>
         private XmlNode Write<T>(List<T> values, string parentNode = "TestCases") where T: ITestCase
         {
-            if ((values == null) || (inputXmlDoc == null))
+            if ((values == null) || (outputXmlDoc == null))
             {
                 return null;
             }
@@ -49,70 +49,70 @@ namespace HealthMonitor.Util
             {
                 return null;
             }
-            XmlNode newChild = inputXmlDoc.CreateElement(parentNode);
-            int num = 0;
-            int num2 = 0;
-            int num3 = 0;
+            XmlNode groupNode = outputXmlDoc.CreateElement(parentNode);
+            int executed = 0;
+            int failedExecution = 0;
+            int notExecuted = 0;
             for (int i = 0; i < values.Count; i++)
             {
-                XmlElement node = inputXmlDoc.CreateElement("TestCase");
+                XmlElement node = outputXmlDoc.CreateElement("TestCase");
                 ITestCase test = values[i];
-                XmlAttribute attribute = CreateAttribute("Name", test.Name);
-                if (attribute != null)
+                XmlAttribute nameAttribute = CreateAttribute("Name", test.Name);
+                if (nameAttribute != null)
                 {
-                    node.Attributes.Append(attribute);
+                    node.Attributes.Append(nameAttribute);
                 }
                 // A test with no status gets Status="NA" and no Pass/Fail/NA counts, and it counts
                 // toward NotExecuted.
                 if (!test.Status.HasValue)
                 {
-                    XmlAttribute attribute2 = CreateAttribute("Status", "NA");
-                    if (attribute2 != null)
+                    XmlAttribute statusAttribute = CreateAttribute("Status", "NA");
+                    if (statusAttribute != null)
                     {
-                        node.Attributes.Append(attribute2);
+                        node.Attributes.Append(statusAttribute);
                     }
-                    num3++;
+                    notExecuted++;
                 }
                 else
                 {
                     if (!test.Status.Value)
                     {
-                        num2++;
+                        failedExecution++;
                     }
                     else
                     {
-                        num++;
+                        executed++;
                     }
-                    int num4 = 0;
-                    int num5 = 0;
-                    int num6 = 0;
+                    int pass = 0;
+                    int fail = 0;
+                    int notRun = 0;
                     // The recursion runs before the counts are summed, so each child's
                     // Pass/Fail/NA attributes already exist and are added up here. For example,
                     // children with Pass 2 and Pass 3 give a parent Pass of 5.
-                    XmlNode node2 = this.Write<ITestCase>(test.ChildTestCases, "ChildTestCases");
-                    if (node2 != null)
+                    XmlNode childGroupNode = this.Write<ITestCase>(test.ChildTestCases, "ChildTestCases");
+                    if (childGroupNode != null)
                     {
-                        node.AppendChild(node2);
-                        XmlNodeList list = node2.SelectNodes("TestCase");
-                        for (int m = 0; m < list.Count; m++)
+                        node.AppendChild(childGroupNode);
+                        XmlNodeList childTestNodes = childGroupNode.SelectNodes("TestCase");
+                        for (int m = 0; m < childTestNodes.Count; m++)
                         {
-                            int num8 = 0;
-                            int num9 = 0;
-                            int num10 = 0;
-                            string str = ReadAttribute(list[m], "Pass");
-                            if ((str != null) && int.TryParse(str, out num8))
+                            int childPass = 0;
+                            int childFail = 0;
+                            int childNotRun = 0;
+                            string passText = ReadAttribute(childTestNodes[m], "Pass");
+                            if ((passText != null) && int.TryParse(passText, out childPass))
                             {
-                                num4 += num8;
+                                pass += childPass;
                             }
-                            string str2 = ReadAttribute(list[m], "Fail");
-                            if ((str2 != null) && int.TryParse(str2, out num9))
+                            string failText = ReadAttribute(childTestNodes[m], "Fail");
+                            if ((failText != null) && int.TryParse(failText, out childFail))
                             {
-                                num5 += num9;
+                                fail += childFail;
                             }
-                            string str3 = ReadAttribute(list[m], "NA");
-                            if ((str3 != null) && int.TryParse(str3, out num10))
+                            string notRunText = ReadAttribute(childTestNodes[m], "NA");
+                            if ((notRunText != null) && int.TryParse(notRunText, out childNotRun))
                             {
-                                num6 += num10;
+                                notRun += childNotRun;
                             }
                         }
                     }
@@ -136,15 +136,15 @@ namespace HealthMonitor.Util
                                     // dropped.
                                     if ((testOutput == null) || (testInput == null) || !testOutput.Status.HasValue)
                                     {
-                                        num6++;
+                                        notRun++;
                                     }
                                     else if (testOutput.Status.Value)
                                     {
-                                        num4++;
+                                        pass++;
                                     }
                                     else
                                     {
-                                        num5++;
+                                        fail++;
                                     }
                                     node.AppendChild(outputElement);
                                 }
@@ -153,40 +153,40 @@ namespace HealthMonitor.Util
                     }
                     // Counts are always written because "0" is non-empty, and CreateAttribute
                     // returns null only for empty values.
-                    XmlAttribute attribute3 = CreateAttribute("Pass", num4.ToString());
-                    XmlAttribute attribute4 = CreateAttribute("Fail", num5.ToString());
-                    XmlAttribute attribute5 = CreateAttribute("NA", num6.ToString());
-                    if (attribute3 != null)
+                    XmlAttribute passAttribute = CreateAttribute("Pass", pass.ToString());
+                    XmlAttribute failAttribute = CreateAttribute("Fail", fail.ToString());
+                    XmlAttribute notRunAttribute = CreateAttribute("NA", notRun.ToString());
+                    if (passAttribute != null)
                     {
-                        node.Attributes.Append(attribute3);
+                        node.Attributes.Append(passAttribute);
                     }
-                    if (attribute4 != null)
+                    if (failAttribute != null)
                     {
-                        node.Attributes.Append(attribute4);
+                        node.Attributes.Append(failAttribute);
                     }
-                    if (attribute5 != null)
+                    if (notRunAttribute != null)
                     {
-                        node.Attributes.Append(attribute5);
+                        node.Attributes.Append(notRunAttribute);
                     }
                 }
-                newChild.AppendChild(node);
+                groupNode.AppendChild(node);
             }
-            XmlAttribute attribute6 = CreateAttribute("Executed", num.ToString());
-            XmlAttribute attribute7 = CreateAttribute("FailedExecution", num2.ToString());
-            XmlAttribute attribute8 = CreateAttribute("NotExecuted", num3.ToString());
-            if (attribute6 != null)
+            XmlAttribute executedAttribute = CreateAttribute("Executed", executed.ToString());
+            XmlAttribute failedExecutionAttribute = CreateAttribute("FailedExecution", failedExecution.ToString());
+            XmlAttribute notExecutedAttribute = CreateAttribute("NotExecuted", notExecuted.ToString());
+            if (executedAttribute != null)
             {
-                newChild.Attributes.Append(attribute6);
+                groupNode.Attributes.Append(executedAttribute);
             }
-            if (attribute7 != null)
+            if (failedExecutionAttribute != null)
             {
-                newChild.Attributes.Append(attribute7);
+                groupNode.Attributes.Append(failedExecutionAttribute);
             }
-            if (attribute8 != null)
+            if (notExecutedAttribute != null)
             {
-                newChild.Attributes.Append(attribute8);
+                groupNode.Attributes.Append(notExecutedAttribute);
             }
-            return newChild;
+            return groupNode;
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace HealthMonitor.Util
         {
             try
             {
-                XmlElement node = inputXmlDoc.CreateElement("TestCaseOutput");
+                XmlElement node = outputXmlDoc.CreateElement("TestCaseOutput");
                 if ((testOutput == null) || (testInput == null))
                 {
                     XmlAttribute newAttr = CreateAttribute("Status", "NA");
@@ -208,64 +208,64 @@ namespace HealthMonitor.Util
                 }
                 else
                 {
-                    inputXmlDoc.CreateElement("TestCaseInput");
+                    outputXmlDoc.CreateElement("TestCaseInput");
                     // Only the first TypeAttribute found is written.
                     object[] customAttributes = testOutput.GetType().GetCustomAttributes(typeof(HealthMonitor.TestAttributes.TypeAttribute), true);
-                    foreach (object obj2 in customAttributes)
+                    foreach (object customAttribute in customAttributes)
                     {
-                        HealthMonitor.TestAttributes.TypeAttribute attribute = obj2 as HealthMonitor.TestAttributes.TypeAttribute;
-                        if (attribute == null)
+                        HealthMonitor.TestAttributes.TypeAttribute type = customAttribute as HealthMonitor.TestAttributes.TypeAttribute;
+                        if (type == null)
                         {
                             continue;
                         }
-                        XmlAttribute attribute2 = CreateAttribute("Type", attribute.PositionalString);
-                        if (attribute2 != null)
+                        XmlAttribute typeAttribute = CreateAttribute("Type", type.PositionalString);
+                        if (typeAttribute != null)
                         {
-                            node.Attributes.Append(attribute2);
+                            node.Attributes.Append(typeAttribute);
                         }
                         break;
                     }
-                    XmlAttribute attribute3 = CreateAttribute("Name", testOutput.Name);
-                    if (attribute3 != null)
+                    XmlAttribute nameAttribute = CreateAttribute("Name", testOutput.Name);
+                    if (nameAttribute != null)
                     {
-                        node.Attributes.Append(attribute3);
+                        node.Attributes.Append(nameAttribute);
                     }
                     if (!string.IsNullOrEmpty(testOutput.Name))
                     {
-                        XmlElement element2 = inputXmlDoc.CreateElement("Data");
-                        XmlText text = inputXmlDoc.CreateTextNode(testOutput.GetData());
-                        element2.AppendChild(text);
-                        node.AppendChild(element2);
+                        XmlElement dataElement = outputXmlDoc.CreateElement("Data");
+                        XmlText dataText = outputXmlDoc.CreateTextNode(testOutput.GetData());
+                        dataElement.AppendChild(dataText);
+                        node.AppendChild(dataElement);
                     }
-                    string innerText = "";
+                    string status = "";
                     if (testOutput.Status.HasValue)
                     {
                         string result = testOutput.GetResult();
                         if (!string.IsNullOrEmpty(result))
                         {
-                            XmlElement element3 = inputXmlDoc.CreateElement("Result");
-                            XmlText text2 = inputXmlDoc.CreateTextNode(result);
-                            element3.AppendChild(text2);
-                            node.AppendChild(element3);
+                            XmlElement resultElement = outputXmlDoc.CreateElement("Result");
+                            XmlText resultText = outputXmlDoc.CreateTextNode(result);
+                            resultElement.AppendChild(resultText);
+                            node.AppendChild(resultElement);
                         }
                         // The Status attribute holds the nullable bool's text, "True" or "False".
-                        innerText = testOutput.Status.ToString();
+                        status = testOutput.Status.ToString();
                     }
                     else
                     {
-                        innerText = "NA";
+                        status = "NA";
                     }
-                    XmlAttribute attribute4 = CreateAttribute("Status", innerText);
-                    if (attribute4 != null)
+                    XmlAttribute statusAttribute = CreateAttribute("Status", status);
+                    if (statusAttribute != null)
                     {
-                        node.Attributes.Append(attribute4);
+                        node.Attributes.Append(statusAttribute);
                     }
                     if (testOutput.TestError != null)
                     {
-                        XmlElement element4 = inputXmlDoc.CreateElement("Error");
-                        XmlText text3 = inputXmlDoc.CreateTextNode(testOutput.TestError.Message);
-                        element4.AppendChild(text3);
-                        node.AppendChild(element4);
+                        XmlElement errorElement = outputXmlDoc.CreateElement("Error");
+                        XmlText errorText = outputXmlDoc.CreateTextNode(testOutput.TestError.Message);
+                        errorElement.AppendChild(errorText);
+                        node.AppendChild(errorElement);
                     }
                 }
                 return node;
@@ -282,11 +282,11 @@ namespace HealthMonitor.Util
         /// </summary>
         public static XmlAttribute CreateAttribute(string name, string value)
         {
-            if (((inputXmlDoc == null) || string.IsNullOrEmpty(name)) || string.IsNullOrEmpty(value))
+            if (((outputXmlDoc == null) || string.IsNullOrEmpty(name)) || string.IsNullOrEmpty(value))
             {
                 return null;
             }
-            XmlAttribute attribute = inputXmlDoc.CreateAttribute(name);
+            XmlAttribute attribute = outputXmlDoc.CreateAttribute(name);
             attribute.Value = value;
             return attribute;
         }
@@ -298,31 +298,30 @@ namespace HealthMonitor.Util
         /// </summary>
         public static List<T> Read<T>(XmlNode node, string xPath, CreatorDelegate<T> instanceCreator) where T: class
         {
-            List<T> list = new List<T>();
-            XmlNodeList list2 = node.SelectNodes(xPath);
-            for (int i = 0; i < list2.Count; i++)
+            List<T> instances = new List<T>();
+            XmlNodeList nodes = node.SelectNodes(xPath);
+            for (int i = 0; i < nodes.Count; i++)
             {
-                XmlNode node2 = list2[i];
-                XmlNodeList list3 = node2.SelectNodes("parameter");
-                string type = ReadAttribute(node2, "Type");
-                bool flag = typeof(INamedModel).IsAssignableFrom(typeof(T));
-                string str2 = ReadAttribute(node2, "Name");
-                List<object> parameters = new List<object>(list3.Count);
-                if (flag)
+                XmlNode itemNode = nodes[i];
+                XmlNodeList parameterNodes = itemNode.SelectNodes("parameter");
+                string type = ReadAttribute(itemNode, "Type");
+                bool isNamedModel = typeof(INamedModel).IsAssignableFrom(typeof(T));
+                string name = ReadAttribute(itemNode, "Name");
+                List<object> parameters = new List<object>(parameterNodes.Count);
+                if (isNamedModel)
                 {
-                    parameters.Add(str2);
+                    parameters.Add(name);
                 }
-                if (list3.Count > 0)
+                if (parameterNodes.Count > 0)
                 {
-                    for (int j = 0; j < list3.Count; j++)
+                    for (int j = 0; j < parameterNodes.Count; j++)
                     {
-                        string str3 = ReadValue(list3[j]);
-                        parameters.Add(str3);
+                        parameters.Add(ReadValue(parameterNodes[j]));
                     }
                 }
                 else
                 {
-                    string text = ReadValue(node2);
+                    string text = ReadValue(itemNode);
                     if (!string.IsNullOrEmpty(text))
                     {
                         parameters.Add(text);
@@ -334,37 +333,37 @@ namespace HealthMonitor.Util
                 for (int k = 0; k < parameters.Count; k++)
                 {
                     string s = Convert.ToString(parameters[k]);
-                    bool result = false;
-                    if (bool.TryParse(s, out result))
+                    bool boolValue = false;
+                    if (bool.TryParse(s, out boolValue))
                     {
-                        parameters[k] = result;
+                        parameters[k] = boolValue;
                     }
                     else
                     {
-                        int num2 = 0;
-                        if (int.TryParse(s, out num2))
+                        int intValue = 0;
+                        if (int.TryParse(s, out intValue))
                         {
-                            parameters[k] = num2;
+                            parameters[k] = intValue;
                         }
                         else
                         {
-                            double num3 = 0.0;
-                            if (double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out num3))
+                            double doubleValue = 0.0;
+                            if (double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue))
                             {
-                                parameters[k] = num3;
+                                parameters[k] = doubleValue;
                             }
                         }
                     }
                 }
-                T local = instanceCreator(type, parameters.ToArray());
+                T instance = instanceCreator(type, parameters.ToArray());
                 // A null from the creator drops the node, and Read(string) relies on that count
                 // difference.
-                if (local != null)
+                if (instance != null)
                 {
-                    list.Add(local);
+                    instances.Add(instance);
                 }
             }
-            return list;
+            return instances;
         }
 
         public List<ITestCase> Read(string filePath)
@@ -378,43 +377,43 @@ namespace HealthMonitor.Util
             // The root element must be TestCases, because a missing root or a missing
             // TestCaseBehaviours node makes the following calls throw.
             XmlNode node = document.SelectSingleNode("TestCases");
-            List<ITestBehaviour> list = Read<ITestBehaviour>(node.SelectSingleNode("TestCaseBehaviours"), "Behaviour", new CreatorDelegate<ITestBehaviour>(HealthMonitor.Containers.BaseContainer<ITestBehaviour>.CreateReflectionInstance));
-            if (list == null)
+            List<ITestBehaviour> testBehaviours = Read<ITestBehaviour>(node.SelectSingleNode("TestCaseBehaviours"), "Behaviour", BaseContainer<ITestBehaviour>.CreateReflectionInstance);
+            if (testBehaviours == null)
             {
                 return null;
             }
-            XmlNodeList list2 = node.SelectNodes("TestCase");
-            List<ITestCase> testCases = Read<ITestCase>(node, "TestCase", new CreatorDelegate<ITestCase>(HealthMonitor.Containers.BaseContainer<ITestCase>.CreateReflectionInstance));
+            XmlNodeList testCaseNodes = node.SelectNodes("TestCase");
+            List<ITestCase> testCases = Read<ITestCase>(node, "TestCase", BaseContainer<ITestCase>.CreateReflectionInstance);
             // If any test case could not be created, the list and the XML nodes no longer line up
             // by index, so the whole file is rejected.
-            if (list2.Count != testCases.Count)
+            if (testCaseNodes.Count != testCases.Count)
             {
                 return null;
             }
             for (int i = 0; i < testCases.Count; i++)
             {
-                XmlNode node2 = list2[i];
-                ITestCase case2 = testCases[i];
+                XmlNode testCaseNode = testCaseNodes[i];
+                ITestCase testCase = testCases[i];
                 // Every TestCase node must have a Behaviours child, or this line throws.
-                XmlNodeList list4 = node2.SelectSingleNode("Behaviours").SelectNodes("BehaviourRef");
+                XmlNodeList behaviourRefs = testCaseNode.SelectSingleNode("Behaviours").SelectNodes("BehaviourRef");
                 List<string> behaviours = new List<string>();
-                foreach (XmlNode node3 in list4)
+                foreach (XmlNode behaviourRef in behaviourRefs)
                 {
-                    string item = ReadAttribute(node3, "Name");
+                    string item = ReadAttribute(behaviourRef, "Name");
                     behaviours.Add(item);
                 }
-                List<ITestBehaviour> list6 = list.FindAll(p => behaviours.Contains(p.Name));
-                case2.SetTestBehaviour(list6.ToArray());
-                List<ITestCaseInput> list7 = Read<ITestCaseInput>(node2, "TestCaseInput", new CreatorDelegate<ITestCaseInput>(HealthMonitor.Containers.BaseContainer<ITestCaseInput>.CreateReflectionInstance));
-                case2.SetTestInputs(list7.ToArray());
-                string str = ReadAttribute(node2, "TargetPlatform");
-                if (!string.IsNullOrEmpty(str))
+                List<ITestBehaviour> referencedBehaviours = testBehaviours.FindAll(p => behaviours.Contains(p.Name));
+                testCase.SetTestBehaviour(referencedBehaviours.ToArray());
+                List<ITestCaseInput> inputs = Read<ITestCaseInput>(testCaseNode, "TestCaseInput", BaseContainer<ITestCaseInput>.CreateReflectionInstance);
+                testCase.SetTestInputs(inputs.ToArray());
+                string targetPlatform = ReadAttribute(testCaseNode, "TargetPlatform");
+                if (!string.IsNullOrEmpty(targetPlatform))
                 {
-                    case2.TargetPlatform = str;
+                    testCase.TargetPlatform = targetPlatform;
                     continue;
                 }
                 // When the TargetPlatform attribute is absent or empty, the default is "any".
-                case2.TargetPlatform = "any";
+                testCase.TargetPlatform = "any";
             }
             return testCases;
         }
@@ -434,12 +433,12 @@ namespace HealthMonitor.Util
             {
                 return null;
             }
-            XmlAttribute attribute2 = node.Attributes?[attribute];
-            if ((attribute2 == null) || string.IsNullOrEmpty(attribute2.Value))
+            XmlAttribute xmlAttribute = node.Attributes?[attribute];
+            if ((xmlAttribute == null) || string.IsNullOrEmpty(xmlAttribute.Value))
             {
                 return string.Empty;
             }
-            return attribute2.Value;
+            return xmlAttribute.Value;
         }
 
         /// <summary>
@@ -448,23 +447,23 @@ namespace HealthMonitor.Util
         /// </summary>
         public static string ReadValue(XmlNode node)
         {
-            string str = ReadAttribute(node, "value".ToLower());
-            if (string.IsNullOrEmpty(str) && (node != null))
+            string value = ReadAttribute(node, "value");
+            if (string.IsNullOrEmpty(value) && (node != null))
             {
                 if (node is XmlText)
                 {
-                    str = node.Value;
+                    value = node.Value;
                 }
                 else if ((node.ChildNodes.Count == 1) && (node.FirstChild is XmlText))
                 {
-                    str = node.FirstChild.Value;
+                    value = node.FirstChild.Value;
                 }
                 else
                 {
-                    str = null;
+                    value = null;
                 }
             }
-            return str;
+            return value;
         }
 
         public List<ITestCase> TestCases
