@@ -12,7 +12,7 @@ namespace HealthMonitor.Util.Zip
     /// </summary>
     internal class ZipFileAdapter : IZipAdapter
     {
-                private long maxFileSize = 0x7fffffffffffffffL;
+                private long maxArchiveSize = long.MaxValue;
 
         public void Compress(string outputPath, ZipConfig zipConfig)
         {
@@ -20,7 +20,7 @@ namespace HealthMonitor.Util.Zip
             {
                 // A null config or a non-positive MaxArchiveSize keeps the previous cap, which
                 // starts at long.MaxValue.
-                this.maxFileSize = ((zipConfig == null) || (zipConfig.MaxArchiveSize <= 0L)) ? this.maxFileSize : zipConfig.MaxArchiveSize;
+                this.maxArchiveSize = ((zipConfig == null) || (zipConfig.MaxArchiveSize <= 0L)) ? this.maxArchiveSize : zipConfig.MaxArchiveSize;
                 using (ZipOutputStream stream = new ZipOutputStream(File.Create(outputPath)))
                 {
                     // The config is used here without a null check, so a null config throws.
@@ -33,11 +33,11 @@ namespace HealthMonitor.Util.Zip
                         string entryName = info.Name;
                         this.CompressFile(info.FullName, stream, entryName);
                     }
-                    foreach (string str2 in zipConfig.Folders)
+                    foreach (string folder in zipConfig.Folders)
                     {
-                        if (Directory.Exists(str2))
+                        if (Directory.Exists(folder))
                         {
-                            this.CompressFolder(str2, stream, zipConfig, str2);
+                            this.CompressFolder(folder, stream, zipConfig, folder);
                         }
                     }
                     stream.IsStreamOwner = true;
@@ -52,7 +52,7 @@ namespace HealthMonitor.Util.Zip
 
         private void CompressFile(string filePath, ZipOutputStream zipStream, string entryName)
         {
-            if ((zipStream != null) && (zipStream.Length < this.maxFileSize))
+            if ((zipStream != null) && (zipStream.Length < this.maxArchiveSize))
             {
                 FileInfo info = new FileInfo(filePath);
                 entryName = ZipEntry.CleanName(entryName);
@@ -71,7 +71,7 @@ namespace HealthMonitor.Util.Zip
 
         private void CompressFolder(string path, ZipOutputStream zipStream, ZipConfig zipModel, string rootDir)
         {
-            if ((zipStream != null) && (zipStream.Length < this.maxFileSize))
+            if ((zipStream != null) && (zipStream.Length < this.maxArchiveSize))
             {
                 foreach (FileInfo info in GetSortedFiles(Directory.GetFiles(path)))
                 {
@@ -81,16 +81,16 @@ namespace HealthMonitor.Util.Zip
                     string entryName = filePath.Substring(Path.GetFullPath(rootDir).Length);
                     this.CompressFile(filePath, zipStream, entryName);
                     zipStream.CloseEntry();
-                    if (zipStream.Length >= this.maxFileSize)
+                    if (zipStream.Length >= this.maxArchiveSize)
                     {
                         break;
                     }
                 }
-                if (zipStream.Length < this.maxFileSize)
+                if (zipStream.Length < this.maxArchiveSize)
                 {
-                    foreach (string str3 in Directory.GetDirectories(path))
+                    foreach (string subFolder in Directory.GetDirectories(path))
                     {
-                        this.CompressFolder(str3, zipStream, zipModel, rootDir);
+                        this.CompressFolder(subFolder, zipStream, zipModel, rootDir);
                     }
                 }
             }
@@ -149,9 +149,9 @@ namespace HealthMonitor.Util.Zip
                             {
                                 Directory.CreateDirectory(directoryName);
                             }
-                            using (FileStream stream3 = File.Create(path))
+                            using (FileStream targetStream = File.Create(path))
                             {
-                                StreamUtils.Copy(source, stream3, buffer);
+                                StreamUtils.Copy(source, targetStream, buffer);
                             }
                         }
                     }
@@ -172,17 +172,17 @@ namespace HealthMonitor.Util.Zip
                 return null;
             }
             List<FileInfo> list = new List<FileInfo>();
-            foreach (string str in files)
+            foreach (string file in files)
             {
-                if (File.Exists(str))
+                if (File.Exists(file))
                 {
-                    list.Add(new FileInfo(str));
+                    list.Add(new FileInfo(file));
                 }
             }
             if (list.Count > 0)
             {
                 list.Sort((p, q) => {
-                    int num = 0;
+                    int order = 0;
                     if ((p != null) && (q != null))
                     {
                         if (p.LastWriteTimeUtc > q.LastWriteTimeUtc)
@@ -191,18 +191,18 @@ namespace HealthMonitor.Util.Zip
                         }
                         if (p.LastWriteTimeUtc < q.LastWriteTimeUtc)
                         {
-                            num = 1;
+                            order = 1;
                         }
                     }
                     else if ((p == null) && (q != null))
                     {
-                        num = -1;
+                        order = -1;
                     }
                     else if ((q == null) && (p != null))
                     {
-                        num = 1;
+                        order = 1;
                     }
-                    return num;
+                    return order;
                 });
             }
             return list;

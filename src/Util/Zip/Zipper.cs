@@ -18,33 +18,33 @@ namespace HealthMonitor.Util.Zip
 
         public bool UnZipFile(string srcZipFilePath, string targetDirectory)
         {
-            bool flag = false;
+            bool success = false;
             try
             {
                 this.zipAdapter.DeCompress(srcZipFilePath, targetDirectory);
                 // Success here means only that the target folder exists afterwards, even if
                 // nothing was extracted.
-                flag = Directory.Exists(targetDirectory);
+                success = Directory.Exists(targetDirectory);
             }
             catch (Exception)
             {
             }
-            return flag;
+            return success;
         }
 
         public bool ZipFiles(string targetZipFilePath)
         {
-            bool flag = false;
+            bool success = false;
             try
             {
                 this.zipAdapter.Compress(targetZipFilePath, this.ZipData);
                 // True when the archive file exists, even if the cap left it partly filled.
-                flag = File.Exists(targetZipFilePath);
+                success = File.Exists(targetZipFilePath);
             }
             catch (Exception)
             {
             }
-            return flag;
+            return success;
         }
 
         public ZipConfig ZipData { get; private set; }
