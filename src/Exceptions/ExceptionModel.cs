@@ -23,14 +23,14 @@ namespace HealthMonitor.Exceptions
 
         public ExceptionModel(Exception ex)
         {
-            Initialzie(ex);
+            Initialize(ex);
         }
 
         #endregion
 
         #region methods
 
-        private void Initialzie(Exception ex)
+        private void Initialize(Exception ex)
         {
             // A null exception leaves all three properties null instead of throwing.
             if (ex != null)

@@ -230,7 +230,7 @@ namespace HealthMonitor.TestCaseModel
             testBehaviours = new List<ITestBehaviour>();
             parentTestCases = new List<ITestCase>();
             childTestCases = new List<ITestCase>();
-            this.Name = name ?? ("TestCase" + testCaseCount).ToString();
+            this.Name = name ?? "TestCase" + testCaseCount;
             testCaseCount++;
             TargetPlatform = "any";
         }
@@ -738,7 +738,6 @@ namespace HealthMonitor.TestCaseModel
             try
             {
                 value = input.Key;
-                var fileName = value;
 
                 var ptb = GetTestBehaviour<BasePresenceBehaviour>();
 
@@ -748,7 +747,7 @@ namespace HealthMonitor.TestCaseModel
                 bool inCache;
                 try
                 {
-                    inCache = Assembly.ReflectionOnlyLoad(fileName).GlobalAssemblyCache;
+                    inCache = Assembly.ReflectionOnlyLoad(value).GlobalAssemblyCache;
                 }
                 catch (FileNotFoundException)
                 {
@@ -802,7 +801,6 @@ namespace HealthMonitor.TestCaseModel
                     var relatedProducts = installer.RelatedProducts[input.Key];
                     status = relatedProducts.Count > 0;
 
-                    var productVersions = new StringBuilder();
                     try
                     {
                         for (int index = 0; index < relatedProducts.Count; index++)
@@ -875,9 +873,9 @@ namespace HealthMonitor.TestCaseModel
                     {
                         using (var memoryStream = new MemoryStream(Convert.FromBase64String(password)))
                         {
-                            using (var crptoStram = new CryptoStream(memoryStream, encryptionBehaviour.GetTransform(), CryptoStreamMode.Read))
+                            using (var cryptoStream = new CryptoStream(memoryStream, encryptionBehaviour.GetTransform(), CryptoStreamMode.Read))
                             {
-                                using (var streamReader = new StreamReader(crptoStram))
+                                using (var streamReader = new StreamReader(cryptoStream))
                                 {
                                     password = streamReader.ReadToEnd();
                                 }
@@ -959,8 +957,8 @@ namespace HealthMonitor.TestCaseModel
             bool matchValue = true;
 
             IException error = null;
-            ServiceControllerStatus dataValue = 0;
-            object testInput = null;
+            ServiceControllerStatus serviceStatus = 0;
+            object data = null;
 
             IMatchBehaviour mb = GetTestBehaviour<IMatchBehaviour>();
 
@@ -973,34 +971,34 @@ namespace HealthMonitor.TestCaseModel
 
             try
             {
-                testInput = $"{input.Key}";
+                data = $"{input.Key}";
 
                 if (!checkExistence)
                 {
-                    testInput = $"{ testInput } ({ "not found" })";
+                    data = $"{ data } (not found)";
                 }
                 else
                 {
-                    testInput = $"{ testInput }{ (matchValue ? "=": "!=") }{ input.Value }";
+                    data = $"{ data }{ (matchValue ? "=": "!=") }{ input.Value }";
                 }
 
 
                 using (ServiceController sc = new ServiceController(input.Key))
                 {
-                    dataValue = sc.Status;
+                    serviceStatus = sc.Status;
                 }
                 
-                status = string.Equals(dataValue.ToString(), input.Value, StringComparison.OrdinalIgnoreCase);
+                status = string.Equals(serviceStatus.ToString(), input.Value, StringComparison.OrdinalIgnoreCase);
 
                 status = matchValue ? status: !status;
 
                 if (!status)
                 {
-                    testInput = $"{testInput}; Current status { dataValue }";
+                    data = $"{data}; Current status { serviceStatus }";
                 }
                 else
                 {
-                    testInput = $"{input.Key} is { dataValue }";
+                    data = $"{input.Key} is { serviceStatus }";
                 }
             }
             catch (Exception ex)
@@ -1009,7 +1007,7 @@ namespace HealthMonitor.TestCaseModel
                 status = !checkExistence;
             }
 
-            return new ServiceStatusTestOutput(input.Name, status, dataValue, error, testInput);
+            return new ServiceStatusTestOutput(input.Name, status, serviceStatus, error, data);
         }
     }
 }

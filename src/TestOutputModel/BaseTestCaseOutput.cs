@@ -37,11 +37,11 @@ namespace HealthMonitor.TestOutputModel
             bool result = false;
             if (this.error != null)
             {
-                this.Status = new bool?();
+                this.Status = null;
             }
             else if (bool.TryParse(this.GetResult(), out result))
             {
-                this.Status = new bool?(result);
+                this.Status = result;
             }
         }
 

@@ -37,7 +37,7 @@ namespace HealthMonitor.TestOutputModel
                 }
             }else
             {
-                this.Status = new bool?();
+                this.Status = null;
             }
         }
 
